@@ -489,6 +489,7 @@ public class GameManager : MonoBehaviour
 
 		int sc = ZPlayerPrefs.GetInt("SelectedCar");
 
+		PlayerCar = Vehicles[sc];
 		PS.PlayerCar = Vehicles[sc].transform;
 		CarCamera.instance.playerCar = Vehicles[sc].transform;
 

@@ -4,6 +4,8 @@ using System.Linq;
 using System;
 using UnityEngine.SceneManagement;
 
+public enum GraphicType { High, Medium, Low };
+
 public class GameSettingsInstanceOrg:MonoBehaviour 
 {
 	AudioSource _audioSource;
@@ -124,10 +126,10 @@ public class GameSettingsInstanceOrg:MonoBehaviour
 				if(GetGraphicLevel() == GraphicType.Low)
 				{
 					GameManager.instance.TrafficSystemReady.SetActive(false);
-					GameManager.instance.TrafficSystemYuDe.SetActive(true);
+					GameManager.instance.TrafficSystemJalteNia.SetActive(true);
 				}else{
 					GameManager.instance.TrafficSystemReady.SetActive(true);
-					GameManager.instance.TrafficSystemYuDe.SetActive(false);
+					GameManager.instance.TrafficSystemJalteNia.SetActive(false);
 				}
 			}
 		};
