@@ -25,6 +25,7 @@ public class AdsCheck: MonoBehaviour
        PlayerPrefs.SetInt("AdsCheck", 1);
     
 	}
+	www.Dispose ();
 	}
 
 }

@@ -615,7 +615,8 @@ public class GameManager : MonoBehaviour
 		else if(EVENT == "MainMenu")
 		{
 			// LoadScene completes on a later frame, so the loading screen and the stats save below
-			// still run in this scene.
+			// still run in this scene. Time runs again, as the pause panel may have stopped it.
+			Time.timeScale = 1;
 			SceneManager.LoadScene("Garage");
 			LoadingMenu.SetActive(true);
 			PedestrianSystem.instance.statsSave();

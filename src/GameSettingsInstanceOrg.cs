@@ -117,6 +117,7 @@ public class GameSettingsInstanceOrg:MonoBehaviour
 		}else if(_instance!=this)
 		{
 			Destroy (this.gameObject);
+			return;
 		}
 
 		SceneManager.sceneLoaded += delegate(Scene _scene, LoadSceneMode b) {

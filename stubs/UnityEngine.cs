@@ -329,24 +329,30 @@ namespace UnityEngine
 	}
 
 	// A real HTTP GET; error holds why it failed and is empty on success
-	public class WWW
+	public class WWW : IDisposable
 	{
 		public string error = "";
+		HttpResponseMessage response;
 
 		public WWW(string _url)
 		{
 			try
 			{
-				HttpResponseMessage _response = new HttpClient().Send(new HttpRequestMessage(HttpMethod.Get, _url));
-				if (!_response.IsSuccessStatusCode)
+				response = new HttpClient().Send(new HttpRequestMessage(HttpMethod.Get, _url));
+				if (!response.IsSuccessStatusCode)
 				{
-					error = (int)_response.StatusCode + " " + _response.ReasonPhrase;
+					error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			}
 			catch (Exception _e)
 			{
 				error = _e.Message;
 			}
+		}
+
+		public void Dispose()
+		{
+			response?.Dispose();
 		}
 	}
 

@@ -177,6 +177,9 @@ public class PlayTests
 		GameSettingsInstanceOrg _settings = GameSettingsInstanceOrg.instance;
 		_gm.revenueCoin = 25;
 		_gm.KM = 3.5f;
+		// Left from the pause panel
+		_gm.ButtonEvents("FirstDiaglog_okay");
+		Escape();
 
 		_gm.ButtonEvents("MainMenu");
 		Assert.True(_gm.LoadingMenu.activeSelf);
@@ -185,6 +188,7 @@ public class PlayTests
 
 		Host.Frame();
 		Assert.Equal("Garage", SceneManager.GetActiveScene().name);
+		Assert.Equal(1, Time.timeScale);
 		Assert.True(_gm == null);
 		Assert.Equal(new Object[] { _settings.gameObject }, Object.FindObjectsOfType(typeof(GameObject)));
 
