@@ -49,7 +49,7 @@ public class GameSettingsInstanceOrg:MonoBehaviour
 
 	void Start()
 	{
-		string GraphicValue = (string)ZPlayerPrefs.GetString ("Graphic");
+		string GraphicValue = ZPlayerPrefs.GetString ("Graphic");
 
 		_audioSource = GetComponent<AudioSource> ();
 		// Quality indices run inverted: 2 is low, 0 is high. Any other saved value leaves the
@@ -93,7 +93,7 @@ public class GameSettingsInstanceOrg:MonoBehaviour
 	}
 	public GraphicType GetGraphicLevel()
 	{
-		string GraphicValue = (string)ZPlayerPrefs.GetString ("Graphic");
+		string GraphicValue = ZPlayerPrefs.GetString ("Graphic");
 				
 		if (GraphicValue == "low") {
 			return GraphicType.Low;
