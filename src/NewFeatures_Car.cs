@@ -44,7 +44,7 @@ public class NewFeatures_Car : MonoBehaviour
     List<Behaviour> GetScripts()
     {
         // A component absent from this object enters as null, and toggling it then throws.
-        List<Behaviour> obj = new List<Behaviour>() {
+        return new List<Behaviour>() {
         GetComponent<Drivetrain>(),
         GetComponent<AerodynamicResistance>(),
         GetComponent<SoundController>(),
@@ -52,6 +52,5 @@ public class NewFeatures_Car : MonoBehaviour
         GetComponent<AxisCarController>(),GetComponent<BrakeLights>()
 
         };
-        return obj;
     }
 }
