@@ -645,13 +645,13 @@ public class GameManager : MonoBehaviour
 	/// <summary>
 	/// The dialog slides in with the question, holds for 3 s, and slides out. After a 0.1 s gap the
 	/// answer slides in with the player's avatar, holds for 3 s, slides out, and the dialog is
-	/// hidden. pos2 is the resting position and pos1 is the shown position.
+	/// hidden.
 	/// </summary>
 	IEnumerator PedestrianDialogFirst(int _index)
 	{
-		float time1 = 0.17f;
-		Vector3 pos1 = new Vector3 (524, 292);
-		Vector3 pos2 = new Vector3 (524, 516);
+		float slideTime = 0.17f;
+		Vector3 shownPos = new Vector3 (524, 292);
+		Vector3 restPos = new Vector3 (524, 516);
 
 		// The int overload of Random.Range excludes its upper bound, so this gives 1 to 14, and
 		// each value picks the matching pair.
@@ -769,7 +769,7 @@ public class GameManager : MonoBehaviour
 
 
 		//ANI
-		PedestrianDialog.localPosition = pos2;
+		PedestrianDialog.localPosition = restPos;
 		PedestrianDialog.gameObject.SetActive(true);
 		PedestrianImage.sprite = _pedSprite;
 		// A "*" in a question is replaced by the saved player name.
@@ -779,10 +779,10 @@ public class GameManager : MonoBehaviour
 		float t0 = 0.0f;
 		while(t0 < 1.0f)
 		{
-			// Each slide takes time1 seconds. At 60 fps that is about 11 frames (0.17 / 0.0167).
+			// Each slide takes slideTime seconds. At 60 fps that is about 11 frames (0.17 / 0.0167).
 			// Lerp clamps t above 1, so the last step lands exactly on the target.
-			t0 += Time.deltaTime / time1;
-			PedestrianDialog.localPosition = Vector3.Lerp(currentPos0, pos1, t0);
+			t0 += Time.deltaTime / slideTime;
+			PedestrianDialog.localPosition = Vector3.Lerp(currentPos0, shownPos, t0);
 			yield return null;
 		}
 
@@ -804,8 +804,8 @@ public class GameManager : MonoBehaviour
 		float t1 = 0.0f;
 		while(t1 < 1.0f)
 		{
-			t1 += Time.deltaTime / time1;
-			PedestrianDialog.localPosition = Vector3.Lerp(currentPos1, pos2, t1);
+			t1 += Time.deltaTime / slideTime;
+			PedestrianDialog.localPosition = Vector3.Lerp(currentPos1, restPos, t1);
 			yield return null;
 		}
 		
@@ -824,8 +824,8 @@ public class GameManager : MonoBehaviour
 		float t2 = 0.0f;
 		while(t2 < 1.0f)
 		{
-			t2 += Time.deltaTime / time1;
-			PedestrianDialog.localPosition = Vector3.Lerp(currentPos2, pos1, t2);
+			t2 += Time.deltaTime / slideTime;
+			PedestrianDialog.localPosition = Vector3.Lerp(currentPos2, shownPos, t2);
 			yield return null;
 		}
 
@@ -842,8 +842,8 @@ public class GameManager : MonoBehaviour
 		float t3 = 0.0f;
 		while(t3 < 1.0f)
 		{
-			t3 += Time.deltaTime / time1;
-			PedestrianDialog.localPosition = Vector3.Lerp(currentPos3, pos2, t3);
+			t3 += Time.deltaTime / slideTime;
+			PedestrianDialog.localPosition = Vector3.Lerp(currentPos3, restPos, t3);
 			yield return null;
 		}
 

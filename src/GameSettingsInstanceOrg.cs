@@ -120,7 +120,7 @@ public class GameSettingsInstanceOrg:MonoBehaviour
 			return;
 		}
 
-		SceneManager.sceneLoaded += delegate(Scene _scene, LoadSceneMode b) {
+		SceneManager.sceneLoaded += delegate(Scene _scene, LoadSceneMode _mode) {
 			//After load scene
 			if(_scene.name.ToLower().Contains("play"))
 			{
