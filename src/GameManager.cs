@@ -514,12 +514,12 @@ public class GameManager : MonoBehaviour
 		// list stay white. A shorter or unset value falls back to the default colour.
 		if(_colorCar.Length > 2)
 		{
-			Color _c = new Color32(255,255,255,255);
+			Color _c = Color.white;
 			
 			switch(_colorCar)
 			{
 				case"Color1":
-					_c = new Color32(255,255,255,255);
+					_c = Color.white;
 				break;
 				
 				case"Color2":
